@@ -230,7 +230,7 @@ namespace Fendedex.Common.Licensing
                  "DigitalProductID");
             byte[] digitalProductIdBytes = digitalProductId as byte[];
             if (digitalProductIdBytes == null)
-                return null;
+                return string.Empty;
             // Decode the product key
             string key = "BCDFGHJKMPQRTVWXY2346789";
             byte[] decodedProductKeyBytes = new byte[15];
