@@ -1,5 +1,4 @@
 using Fendedex.Common.Licensing.Constraints;
-using Fendedex.Common.Licensing.Surrogates;
 
 namespace Fendedex.Common.Licensing
 {
