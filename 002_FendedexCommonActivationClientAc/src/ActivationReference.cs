@@ -121,6 +121,48 @@ namespace Fendedex.Common.Activation.Client.ActivationServiceProxy {
     }
     
     /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "2.0.50727.3053")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Web.Services.WebServiceBindingAttribute(Name="ActivationServiceSoap", Namespace="http://schemas.fendedex.com/Common/Activation/2006/07")]
+    public partial class ActivationService : WebServicesClientProtocol {
+        
+        /// <remarks/>
+        public ActivationService() {
+            this.Url = "http://activation.fendedex.com/ActivationService.asmx";
+        }
+        
+        /// <remarks/>
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://schemas.fendedex.com/Common/Activation/2006/07/ActivateLicense", RequestNamespace="http://schemas.fendedex.com/Common/Activation/2006/07", ResponseNamespace="http://schemas.fendedex.com/Common/Activation/2006/07", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public ActivationResponse ActivateLicense(MonthlyActivationRequest request) {
+            object[] results = this.Invoke("ActivateLicense", new object[] {
+                        request});
+            return ((ActivationResponse)(results[0]));
+        }
+    }
+    
+    /// <remarks/>
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schemas.fendedex.com/Common/Activation/2006/07")]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "2.0.50727.3082")]
+    public class ActivationResponse {
+        
+        private string licenseField;
+        
+        /// <remarks/>
+        public string License {
+            get {
+                return this.licenseField;
+            }
+            set {
+                this.licenseField = value;
+            }
+        }
+    }
+    
+    /// <remarks/>
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "2.0.50727.3053")]
