@@ -4,7 +4,6 @@
 // For each SOAP request it prints the serial number and hardware id it received, and answers
 // with a SOAP 1.1 fault that names that serial number.
 using System;
-using System.IO;
 using System.Net;
 using System.Security;
 using System.Text;
