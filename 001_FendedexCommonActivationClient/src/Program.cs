@@ -89,10 +89,10 @@ namespace Fendedex.Common.Activation.Client
 					return false;
 				}
 
-				// Strips the leading slash and splits on '=', so "/l=c:\temp\x.lic" gives ["l",
-				// "c:\temp\x.lic"]. Option letters are case-sensitive.
+				// Strips the leading slash and splits on the first '=', so "/l=c:\temp\x.lic" gives
+				// ["l", "c:\temp\x.lic"]. Option letters are case-sensitive.
 				szArgument = szArgument.Substring(1);
-				string[] arguments = szArgument.Split('=');
+				string[] arguments = szArgument.Split(new char[] { '=' }, 2);
 				switch(arguments[0])
 				{
 					case "l":
@@ -111,7 +111,15 @@ namespace Fendedex.Common.Activation.Client
 							LogError("You must include the address of the activation service");
 							return false;
 						}
-						_activationUrl = new Uri(arguments[1]);
+						try
+						{
+							_activationUrl = new Uri(arguments[1]);
+						}
+						catch (UriFormatException)
+						{
+							LogError("The address of the activation service was in an incorrect format");
+							return false;
+						}
 						break;
 					default:
 						LogError("Unknown command line option: " + arguments[0]);
@@ -140,7 +148,7 @@ namespace Fendedex.Common.Activation.Client
 		{
 			
 
-			string szFolder = Path.GetDirectoryName(path);
+			string szFolder = Path.GetDirectoryName(Path.GetFullPath(path));
 			if (!Directory.Exists(szFolder))
 			{
 				LogError("The directory you specified does not exist");

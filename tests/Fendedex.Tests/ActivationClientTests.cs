@@ -70,6 +70,8 @@ namespace Fendedex.Tests
                 { serial + " l=" + folder + "a.lic", "254", "ERROR: Invalid argument: l=" },
                 { serial + " /l", "254", "ERROR: You must include a path" },
                 { serial + " /l=" + folder + "a.lic /s", "254", "ERROR: You must include the address of the activation service" },
+                { serial + " /l=" + folder + "a.lic /s=no-address", "254", "ERROR: The address of the activation service was in an incorrect format" },
+                { serial + " /l=a.lic /s=http://127.0.0.1:1/", "253", "ERROR: Activation was unsuccesful" },
                 { serial + " /l=/no/such/folder/a.lic", "254", "ERROR: The directory you specified does not exist" },
                 { serial + " /l=/proc/a.lic", "254", "ERROR: You do not have sufficient rights to destination specified" },
                 { serial + " /s=http://127.0.0.1:1/", "254", "ERROR: You must supply a license path location" },
