@@ -70,8 +70,9 @@ namespace Fendedex.Common.Licensing
 			_trvMain.Nodes.Clear();
 
 			//build the list of values to display
-			foreach (LicenseConstraint constraint in constraints)
-				_trvMain.Nodes.Add(constraint.ToString());
+			if (constraints != null)
+				foreach (LicenseConstraint constraint in constraints)
+					_trvMain.Nodes.Add(constraint.ToString());
 			_trvMain.EndUpdate();
 		}
 		/// <summary>
